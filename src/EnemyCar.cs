@@ -19,6 +19,7 @@ public class EnemyCar : MonoBehaviour
     void Start()
     {
         _currentRaceConfig = _gameManager.GetCurrentRaceConfig();
+        acceleration = _currentRaceConfig.enemyAcceleration;
         AskColour();
     }
 
