@@ -36,12 +36,22 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Keeps its parameters; a trigger reads as a bool that stays set.
+    /// Keeps its parameters until it is disabled; a trigger reads as a bool that stays set.
     /// </summary>
     public class Animator : Behaviour
     {
         static readonly Dictionary<int, string> names = new Dictionary<int, string>();
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+
+        public override bool enabled
+        {
+            get => base.enabled;
+            set
+            {
+                if (!value) parameters.Clear();
+                base.enabled = value;
+            }
+        }
 
         public static int StringToHash(string name)
         {
@@ -58,7 +68,7 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => parameters[name] = value;
         public float GetFloat(string name) => parameters.GetValueOrDefault(name) is float value ? value : 0f;
 
-        internal override string Show() => "animator " + string.Join(" ", parameters.Select(pair =>
+        internal override string Show() => parameters.Count == 0 ? null : "animator " + string.Join(" ", parameters.Select(pair =>
             pair.Key + "=" + (pair.Value is float value ? value.ToString("0.00") : pair.Value)));
     }
 }
