@@ -311,9 +311,12 @@ public class MainMenu : MonoBehaviour
     {
         Application.Quit();
     }
-    public void ConfirmButtonPressed()
+    public async void ConfirmButtonPressed()
     {
-        StartGame();
+        // The blend to the game camera starts once; a second press while it runs is ignored.
+        if (_moveToGameCamera) return;
+        _moveToGameCamera = true;
+        await StartGame();
     }
     public void DecrementSelectedRace()
     {

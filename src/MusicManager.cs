@@ -15,11 +15,13 @@ public class MusicManager : MonoBehaviour
     [SerializeField] AudioClip GameStart;
     [SerializeField] AudioClip GameLoop;
 	[SerializeField] float Delay = 1f; 
+	float OverlapVolume;
 	[Header("Debug")]
     [SerializeField] bool Game = false;
 
     void Start()
     {
+	   OverlapVolume = OverlapTrack.volume;
 	   // No overlap clip on first start, since nothing is playing yet to fade out.
 	   SourcePlay(MenuStart, MenuLoop, null);
     }
@@ -29,7 +31,7 @@ public class MusicManager : MonoBehaviour
         try{
             SourcePlay(MenuStart, MenuLoop, GameLoop);
 		}catch(System.Exception e){
-		System.Console.WriteLine(e);
+		Debug.LogException(e);
 		}
 	}
 
@@ -38,7 +40,7 @@ public class MusicManager : MonoBehaviour
 		try{
         SourcePlay(GameStart, GameLoop, MenuFadeout);
 		}catch(System.Exception e){
-			System.Console.WriteLine(e);
+			Debug.LogException(e);
 		}
 	}
 
@@ -57,6 +59,9 @@ public class MusicManager : MonoBehaviour
 		//play overlap track if given
 		if (_OverlapClip)
         {
+            // A fade still running from the last switch stops here, and the full volume comes back.
+            StopAllCoroutines();
+            OverlapTrack.volume = OverlapVolume;
             OverlapTrack.clip = _OverlapClip;
             OverlapTrack.time = playDuration;
             OverlapTrack.Play();

@@ -43,6 +43,8 @@ using Zenject;
         float _freeRPM;
 
         IGearShifter _gearShifter;
+        InputActionAsset _inputActionMap;
+        Action<InputAction.CallbackContext> _onGas, _onGasReleased, _onClutch, _onClutchReleased;
 
         public List<float> ShiftTime = new List<float> { 0 };
 
@@ -74,12 +76,13 @@ using Zenject;
         public void Construct(InputActionAsset inputActionMap, IGearShifter gearShifter)
         {
             _gearShifter = gearShifter;
+            _inputActionMap = inputActionMap;
 
             // The gas flag is held between performed and canceled, so acceleration lasts while the
             // action is held.
-            inputActionMap.FindAction("Accelerate").performed += _ => _gasPressed = true;
-            inputActionMap.FindAction("Accelerate").canceled += _ => _gasPressed = false;
-            inputActionMap.FindAction("Clutch").performed += _ =>
+            inputActionMap.FindAction("Accelerate").performed += _onGas = _ => _gasPressed = true;
+            inputActionMap.FindAction("Accelerate").canceled += _onGasReleased = _ => _gasPressed = false;
+            inputActionMap.FindAction("Clutch").performed += _onClutch = _ =>
             {
                 // Free revving starts from the current rpm so the needle doesn't jump when the
                 // clutch goes in.
@@ -87,12 +90,21 @@ using Zenject;
                 _clutchIn = true;
                 _gearShifter.ClutchPressed();
             };
-            inputActionMap.FindAction("Clutch").canceled += _ =>
+            inputActionMap.FindAction("Clutch").canceled += _onClutchReleased = _ =>
             {
                 EngageClutch();
                 _gearShifter.ClutchReleased();
             };
             _gearShifter.OnGearShift += OnGearShifted;
+        }
+
+        // The input asset outlives the race scene, so the handlers go with this car.
+        void OnDestroy()
+        {
+            _inputActionMap.FindAction("Accelerate").performed -= _onGas;
+            _inputActionMap.FindAction("Accelerate").canceled -= _onGasReleased;
+            _inputActionMap.FindAction("Clutch").performed -= _onClutch;
+            _inputActionMap.FindAction("Clutch").canceled -= _onClutchReleased;
         }
 
         float SpeedToRPM(float spd, int gear)

@@ -24,6 +24,8 @@ public class PlayerGearShifter : MonoBehaviour, IGearShifter
     [SerializeField] AudioSource ClutchConnectSFX;
     [SerializeField] AudioSource ClutchDisconnectSFX;
 
+    InputActionAsset _inputActionMap;
+
     private void Start()
     {
         _shiftingLocked = true;
@@ -53,9 +55,17 @@ public class PlayerGearShifter : MonoBehaviour, IGearShifter
             // ratio table use.
             gearCount = gameManager.GetCurrentRaceConfig().numberOfGears;
 
+            _inputActionMap = inputActionMap;
             inputActionMap.FindActionMap("Player").FindAction("Move").performed += ShifterMoveInput;
             inputActionMap.FindActionMap("Player").FindAction("Move").canceled += ShifterMoveInput;
 
+    }
+
+    // The input asset outlives the race scene, so the handlers go with this shifter.
+    private void OnDestroy()
+    {
+        _inputActionMap.FindActionMap("Player").FindAction("Move").performed -= ShifterMoveInput;
+        _inputActionMap.FindActionMap("Player").FindAction("Move").canceled -= ShifterMoveInput;
     }
 
     public void ShifterMoveInput(InputAction.CallbackContext context)

@@ -64,13 +64,13 @@ public class RaceManager : MonoBehaviour
         {
             // After the finish, the road speed is pulled toward the 0.9..1.1 band; on entering it,
             // the score rolls once and the speed settles at 1.
-            if (PlayerSpeedBuffered > 1.1f || (PlayerSpeedBuffered < 0.9f && PlayerSpeedBuffered > 0))
+            if (PlayerSpeedBuffered > 1.1f)
             {
                 PlayerSpeedBuffered -= Time.deltaTime;
             }
-            else if (PlayerSpeedBuffered <= 0)
+            else if (PlayerSpeedBuffered < 0.9f)
             {
-                PlayerSpeedBuffered = 0f;
+                PlayerSpeedBuffered += Time.deltaTime;
             }
             else if (!TriggeredRollScore)
             {

@@ -131,7 +131,7 @@ public void SetVisualStyle(int StyleSet)
 		_gameManager.SetColourOfPlayerCar(CarColour[CarColourCode].colour2);
 		PlayerColour = CarColourCode;
 		// If an enemy model is already active nothing more happens; only when none is active is
-		// the enemy reshown, with i equal to the child count.
+		// the enemy reshown, as the first model.
 		int i = 0;
 		foreach (Transform child in this.EnemyCar)
 		{
@@ -141,7 +141,7 @@ public void SetVisualStyle(int StyleSet)
 			}
 			i++;
 		}
-		SetEnemyCarSprite(i);
+		SetEnemyCarSprite(0);
 	}
 
     public void SetEnemyCarSprite(int spriteID)

@@ -207,6 +207,11 @@ public class GameTests
         Assert.True(Find<Animator>("Road").GetBool("Start"));
         Assert.True(Active("Model2"));
         Assert.False(Active("Model0") || Active("Model1"));
+
+        // A second press during the blend starts no second load, which would hold the first.
+        Boot();
+        Run("call ConfirmButtonPressed|call ConfirmButtonPressed|wait 5.2");
+        Assert.Equal(new[] { "Boot", "RaceScene" }, LoadedScenes());
     }
 
     [Fact]
@@ -300,12 +305,18 @@ public class GameTests
         DriveToWin();
         Run("wait 6");
         Assert.True(Find<Animator>("Road").GetBool("RollScore"));
+        var shifter = Find<Animator>("Shifter");
+        var clutch = Find<Animator>("Clutch");
         Run("release Accelerate|press Accelerate|wait 0.2");
         Assert.Equal(new[] { "Boot", "MainMenuScene" }, LoadedScenes());
         Assert.False(Find<Animator>("Road").GetBool("RollScore"));
         Assert.Equal("MenuStart", Find<AudioSource>("StartTrack").clip.name);
         Assert.Equal("GameLoop", Find<AudioSource>("OverlapTrack").clip.name);
         Assert.True(Active("WonRaceIndicator"));
+        // The race's shifter and car let go of the input with their scene.
+        Run("move up|press Clutch");
+        Assert.False(shifter.GetBool("Locked"));
+        Assert.False(clutch.GetBool("ClutchPressed"));
     }
 
     [Fact]

@@ -153,6 +153,8 @@ namespace UnityEngine
         {
             if (routine.MoveNext()) coroutines.Add(routine);
         }
+
+        public void StopAllCoroutines() => coroutines.Clear();
     }
 
     [AttributeUsage(AttributeTargets.Field)]

@@ -80,10 +80,19 @@ namespace UnityEngine
                 Send(behaviour, "Awake");
         }
 
+        /// <summary>
+        /// OnDestroy for the behaviours of a scene being unloaded that got Awake, enabled or not.
+        /// </summary>
+        internal static void Destroy(Scene scene)
+        {
+            foreach (var behaviour in scene.GetRootGameObjects().SelectMany(root => root.GetComponentsInChildren<MonoBehaviour>(true)).Where(b => b.awoken).ToList())
+                Send(behaviour, "OnDestroy");
+        }
+
         static void Send(MonoBehaviour behaviour, string message)
         {
             if (message == "Awake") behaviour.awoken = true;
-            else if (!Live(behaviour)) return;
+            else if (message != "OnDestroy" && !Live(behaviour)) return;
             var type = behaviour.GetType();
             if (!messages.TryGetValue((type, message), out var method))
                 messages[(type, message)] = method = type.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);

@@ -1,6 +1,7 @@
 // Stand-in for Unity's scene loading (UnityEngine.SceneManagement): scenes are built by the builder the start
 // registered under their name. An async load reaches 0.9 on the next frame and, once allowSceneActivation is
-// true, is built and activated on the frame after; an unload removes the scene's objects the same way.
+// true, is built and activated on the frame after; an unload sends OnDestroy and removes the scene's objects the same
+// way. As in Unity, a load held before activation holds every operation queued after it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -68,6 +69,7 @@ namespace UnityEngine.SceneManagement
             {
                 foreach (var scene in loaded.Where(scene => scene.name == sceneName).ToList())
                 {
+                    Engine.Destroy(scene);
                     scene.isLoaded = false;
                     loaded.Remove(scene);
                 }
@@ -78,7 +80,11 @@ namespace UnityEngine.SceneManagement
 
         internal static void Step()
         {
-            foreach (var operation in operations.ToList()) operation.Step();
+            foreach (var operation in operations.ToList())
+            {
+                operation.Step();
+                if (!operation.allowSceneActivation) break;
+            }
             operations.RemoveAll(operation => operation.isDone);
         }
 
