@@ -42,52 +42,52 @@ public class WinScreenView : MonoBehaviour
 		string text = "";
 		// Splits seconds into minutes, seconds and milliseconds, e.g. 75.25 gives 1, 15 and 250,
 		// shown as "1:15:250".
-		int num = (int)Math.Floor(raceDuration / 60f);
-		int num2 = (int)Math.Floor(raceDuration - (float)(num * 60));
-		int num3 = (int)Math.Floor((raceDuration - (float)(num * 60) - (float)num2) * 1000f);
-		text += num.ToString();
+		int minutes = (int)Math.Floor(raceDuration / 60f);
+		int seconds = (int)Math.Floor(raceDuration - minutes * 60);
+		int milliseconds = (int)Math.Floor((raceDuration - minutes * 60 - seconds) * 1000f);
+		text += minutes.ToString();
 		
 		text += ":";
-		if (num2 == 0)
+		if (seconds == 0)
 		{
 			text += "00:";
 		}
-		else if (num2 < 10)
+		else if (seconds < 10)
 		{
-			text = text + "0" + num2.ToString();
+			text = text + "0" + seconds.ToString();
 			text += ":";
 		}
 		else
 		{
-			text += num2.ToString();
+			text += seconds.ToString();
 			text += ":";
 		}
 
-		if (num3 == 0)
+		if (milliseconds == 0)
 		{
 			text += "000";
 		}
-		else if (num3 >= 100)
+		else if (milliseconds >= 100)
 		{
-			text += num3.ToString();
+			text += milliseconds.ToString();
 		}
-		else if (num3 < 100 && num3 >= 10)
+		else if (milliseconds < 100 && milliseconds >= 10)
 		{
-			text = text + "0" + num3.ToString();
+			text = text + "0" + milliseconds.ToString();
 		}
-		else if (num3 < 10)
+		else if (milliseconds < 10)
 		{
-			text = text + "00" + num3.ToString();
+			text = text + "00" + milliseconds.ToString();
 		}
 
 		RaceTime.text = text;
 		// A negative gap means the player finished behind; the sign sets the label and the
 		// magnitude is shown.
-		float num4 = raceManager.PlayerDistanceOnFin - raceManager.OpponentDistanceOnFin;
-		if (num4 < 0f)
+		float gap = raceManager.PlayerDistanceOnFin - raceManager.OpponentDistanceOnFin;
+		if (gap < 0f)
 		{
 			DistanceLabel.text = "BEHIND BY";
-			num4 = System.MathF.Abs(num4);
+			gap = MathF.Abs(gap);
 		}
 		else
 		{
@@ -95,29 +95,29 @@ public class WinScreenView : MonoBehaviour
 		}
 
 		// Decimals shrink as the gap grows: below 100 m two places, below 1000 m one, else none.
-		if (num4 < 100f)
+		if (gap < 100f)
 		{
-			DistanceValue.text = num4.ToString("0.00") + "m";
+			DistanceValue.text = gap.ToString("0.00") + "m";
 		}
-		else if (num4 < 1000f)
+		else if (gap < 1000f)
 		{
-			DistanceValue.text = num4.ToString("0.0") + "m";
+			DistanceValue.text = gap.ToString("0.0") + "m";
 		}
 		else
 		{
-			DistanceValue.text = num4.ToString("0") + "m";
+			DistanceValue.text = gap.ToString("0") + "m";
 		}
 
-		float num5 = raceManager.AvShiftTime;
+		float averageShiftTime = raceManager.AvShiftTime;
 		// Values over one second show as seconds, anything else as milliseconds, e.g. 0.45 gives
 		// "450ms".
-		if (num5 > 1f)
+		if (averageShiftTime > 1f)
 		{
-			AvShift.text = num5.ToString("f2") + "s";
+			AvShift.text = averageShiftTime.ToString("f2") + "s";
 		}
 		else
 		{
-			AvShift.text = (num5 * 1000f).ToString("0") + "ms";
+			AvShift.text = (averageShiftTime * 1000f).ToString("0") + "ms";
 		}
 
 		GetComponent<Animator>().SetBool("WinScreen", true);
