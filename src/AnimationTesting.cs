@@ -13,7 +13,7 @@ public class AnimationTesting : MonoBehaviour
     void Update()
     {
         // Player speed as a fraction of maxSpeed, scaled to 0..30; half of maxSpeed gives 15.
-        animator.SetFloat("PlayerCarSpeed",(float)_playerCar.speed / _playerCar.maxSpeed * 30);
+        animator.SetFloat("PlayerCarSpeed",_playerCar.speed / _playerCar.maxSpeed * 30);
         // Gap in metres with an offset of 3, so equal distances read 3 rather than 0.
         animator.SetFloat("OpponentCarDistance",(_enemyCar.distanceTraveled - _playerCar.distanceTravelled + 3));
     }

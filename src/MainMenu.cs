@@ -103,7 +103,7 @@ public class MainMenu : MonoBehaviour
             }
             
         }
-        Debug.Log((int)RacesFinishedNumber);
+        Debug.Log(RacesFinishedNumber);
         // Colour unlocks are checked first so that the highest unlock tier wins; each confirm
         // variant exposes more options.
         if (RacesFinishedNumber >= UnlockColoursAt)

@@ -132,42 +132,40 @@ public void SetVisualStyle(int StyleSet)
 		PlayerColour = CarColourCode;
 		// If an enemy model is already active nothing more happens; only when none is active is
 		// the enemy reshown, as the first model.
-		int i = 0;
 		foreach (Transform child in this.EnemyCar)
 		{
 			if (child.gameObject.activeSelf)
 			{
 				return;
 			}
-			i++;
 		}
 		SetEnemyCarSprite(0);
 	}
 
-    public void SetEnemyCarSprite(int spriteID)
+    public void SetEnemyCarSprite(int enemyCarID)
 	{
-		int rndCar;
+		int enemyColour;
 		foreach (Transform child in this.EnemyCar)
 		{
 			child.gameObject.SetActive(false);
 		}
-		Transform trans = this.EnemyCar.GetChild(spriteID);
+		Transform trans = this.EnemyCar.GetChild(enemyCarID);
 		trans.gameObject.SetActive(true);
 		Material material = trans.GetComponent<Renderer>().material;
 		// The int overload of Random.Range excludes its upper bound, so this picks from 0 to
 		// Length-2 and the last colour is reached only by the bump below.
-		rndCar =(int)(Mathf.Round(UnityEngine.Random.Range(0, CarColour.Length - 1)));
+		enemyColour = Random.Range(0, CarColour.Length - 1);
 		// Stepping past the player's colour keeps the two cars different, e.g. player 2 and roll 2
 		// gives 3.
-		if(rndCar == PlayerColour)
+		if(enemyColour == PlayerColour)
 		{
-			rndCar = (rndCar + 1) % CarColour.Length;
+			enemyColour = (enemyColour + 1) % CarColour.Length;
 		}
-		material.SetColor("_ColPal1", CarColour[rndCar].colour1);
-		material.SetColor("_ColPal2", CarColour[rndCar].colour2);
-		material.SetColor("_ColPal3", CarColour[rndCar].colour3);
-		material.SetColor("_ColPal4", CarColour[rndCar].colour4);
-		_gameManager.SetColourOfEnemyCar(CarColour[rndCar].colour2);
+		material.SetColor("_ColPal1", CarColour[enemyColour].colour1);
+		material.SetColor("_ColPal2", CarColour[enemyColour].colour2);
+		material.SetColor("_ColPal3", CarColour[enemyColour].colour3);
+		material.SetColor("_ColPal4", CarColour[enemyColour].colour4);
+		_gameManager.SetColourOfEnemyCar(CarColour[enemyColour].colour2);
 	}
 		
 		/// <summary>
