@@ -148,13 +148,13 @@ public class PlayerGearShifter : MonoBehaviour, IGearShifter
                 col = currentCell.col + inputVector.x,
                 row = currentCell.row + inputVector.y,
             };
-            if (adjacentNodes.TryGetValue(targetCell, out var newValueForCell) == false)
+            if (adjacentNodes.TryGetValue(targetCell, out var nextCell) == false)
                 break;
 
-            if (canShiftIntoFinal == false && graph.labels.ContainsKey(newValueForCell))
+            if (canShiftIntoFinal == false && graph.labels.ContainsKey(nextCell))
                 break;
 
-            currentCell = newValueForCell;
+            currentCell = nextCell;
         }
 
         return currentCell;
